@@ -10,7 +10,7 @@ namespace Fenrirex.Shmupfest
 {
     public static class ServerHighscores
     {
-        static string Server = "http://scores.example";
+        static string Server = Environment.GetEnvironmentVariable("SHMUPFEST_SERVER") ?? "http://scores.example";
         static string ServiceAdd = "/highscores/add?";
         static string ServiceGet = "/highscores/get";
 
