@@ -29,6 +29,7 @@ namespace Shmupfest.Example
                 {
                     Input.Hold(held);
                     Host.Frame();
+                    PrintEffects();
                     if (Time.frameCount % 60 == 0) PrintHud();
                     if (Host.LoadedLevel != null && !Host.Scenes.ContainsKey(Host.LoadedLevel))
                     {
@@ -53,10 +54,23 @@ namespace Shmupfest.Example
             return script;
         }
 
+        static readonly string[] shown = { "score", "level up", "warning boss", "Bonus", "bonus", "Warp ship", "game over" };
+        static readonly HashSet<GameObject> seen = new HashSet<GameObject>();
+
+        /// <summary>The effects and objects of note made this frame, with their text.</summary>
+        static void PrintEffects()
+        {
+            foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (t.name.EndsWith("(Clone)") && shown.Contains(t.name.Replace("(Clone)", "")) && seen.Add(t.gameObject))
+                    Console.WriteLine("SHOWN [" + Time.frameCount + "] " + t.name.Replace("(Clone)", "") + " " + t.GetComponent<TextMesh>()?.text + " at " + (Vector2)t.position);
+        }
+
         static void PrintHud()
         {
             var bars = Host.Textures.Where(t => t.texture != null && t.texture.name != "white" && t.rect.x < Screen.width && t.rect.xMax > 0).Select(t => t.texture.name + " " + t.rect.width.ToString("0.#"));
-            Console.WriteLine("HUD [" + Time.frameCount / 60 + "s] " + string.Join(" | ", Host.Labels.Concat(bars)) + (Time.timeScale == 0 ? " | (paused)" : ""));
+            var enemies = UnityEngine.Object.FindObjectsOfType<Fenrirex.Shmupfest.GenericEnemyScript>().Count(e => e.HasSpawned);
+            var hud = Host.Labels.Concat(bars).Concat(enemies > 0 ? new[] { "enemies in flight " + enemies } : new string[0]).ToList();
+            if (hud.Count > 0) Console.WriteLine("HUD [" + Time.frameCount / 60 + "s] " + string.Join(" | ", hud) + (Time.timeScale == 0 ? " | (paused)" : ""));
         }
     }
 }
