@@ -36,9 +36,8 @@ namespace Fenrirex.Shmupfest
                     var text = backerObject.GetComponentInChildren<TextMesh>();
                     var sr = backerObject.GetComponentInChildren<SpriteRenderer>();
 
-                    // Split uses each underscore as a separator, so the label is the text before
-                    // the first underscore.
-                    var parts = s.name.Split("___".ToCharArray());
+                    // The label is the text before the "___" separator.
+                    var parts = s.name.Split(new[] { "___" }, StringSplitOptions.None);
                     text.text = parts[0].ToString();
                     sr.sprite = s.sprite;
 

@@ -17,13 +17,14 @@ namespace Fenrirex.Shmupfest {
 
     protected override void AwakeMe() {
       behavior = GetComponent<BehaviorScript>();
-      // This is null when no parent carries a WaveScript.
-      parentWave = transform.GetComponentInParent<WaveScript>();
     }
 
     // Make enemy spawn.
     public override void Spawn(bool spread) {
       base.Spawn(spread);
+      // Looked up here, as the wave sets the parent after Awake. This is null when no parent
+      // carries a WaveScript.
+      parentWave = transform.GetComponentInParent<WaveScript>();
       // Only a spread spawn notifies the wave.
       if(spread && parentWave != null) {
         // is part of a wave, spawn them now so we don't have to iterate by Update.

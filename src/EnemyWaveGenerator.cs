@@ -158,10 +158,10 @@ namespace Fenrirex.Shmupfest
                 }
             }));
 
-            // With 3 boss prefabs bossCount is 4, so the run advances at levels 5, 10, 15. The
+            // With 3 boss prefabs bossCount is 4, so the run advances at levels 5, 9, 13. The
             // boss kill that triggers this adds difficultyBonusAfterBoss, so the net change at a
             // run boundary is minus one bonus.
-            if (bossCount > 0 && level % (bossCount + 1) == 0)
+            if (bossCount > 0 && level > 1 && (level - 1) % bossCount == 0)
             {
                 run++;
                 GameDifficulty -= 2 * difficultyBonusAfterBoss;

@@ -12,7 +12,7 @@ namespace Fenrirex.Shmupfest
         }
 
         public void ConsumePoints(float multiplier, Color color) {
-            ConsumePoints(1, Color.white, false);
+            ConsumePoints(multiplier, color, false);
         }
 
         public void ConsumePoints(float multiplier, Color color, bool chain)
@@ -21,7 +21,7 @@ namespace Fenrirex.Shmupfest
 
             if (score != null)
             {
-                int add = (int) (value * Configuration.Parameters.scoreMultiplier);
+                int add = (int) (value * multiplier * Configuration.Parameters.scoreMultiplier);
 
                 score.Value += add;
 
