@@ -24,6 +24,7 @@ namespace Shmupfest.Example
 
             var input = Console.IsInputRedirected ? ReadScript(Console.In) : new List<(int, string[])>();
             if (input.Count == 0) input.Add((3600, new string[0]));
+            var stopAt = 0;
             foreach (var (frames, held) in input)
                 for (int i = 0; i < frames; i++)
                 {
@@ -31,9 +32,10 @@ namespace Shmupfest.Example
                     Host.Frame();
                     PrintEffects();
                     if (Time.frameCount % 60 == 0) PrintHud();
-                    if (Host.LoadedLevel != null && !Host.Scenes.ContainsKey(Host.LoadedLevel))
+                    if (stopAt == 0 && Host.LoadedLevel != null && !Host.Scenes.ContainsKey(Host.LoadedLevel)) stopAt = Time.frameCount + 60;
+                    if (Time.frameCount == stopAt)
                     {
-                        Console.WriteLine("Stopped: the game went on to the " + Host.LoadedLevel + " scene.");
+                        Console.WriteLine("Stopped: the game went on to the " + Host.LoadedLevel + " scene a second ago.");
                         return Host.Errors == 0 ? 0 : 1;
                     }
                 }
