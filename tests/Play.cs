@@ -41,10 +41,37 @@ namespace Shmupfest.Tests
             Scenes.Register();
         }
 
-        public static void Game(string difficulty = null)
+        /// <summary>The game scene; without waves the level holds only its boss.</summary>
+        public static void Game(string difficulty = null, bool waves = true)
         {
             Reset();
             Scenes.BuildGame(difficulty);
+            if (!waves)
+            {
+                Find<EnemyWaveGenerator>().wavesBaseCount = 0;
+                Find<EnemyWaveGenerator>().wavesPerLevelBonusCount = 0;
+            }
+        }
+
+        /// <summary>A clone of the scene's wave prefab of that name, its first enemy at the position.</summary>
+        public static WaveScript Wave(string name, Vector2 position)
+        {
+            var wave = UnityEngine.Object.Instantiate(Find<EnemyWaveGenerator>().wavesPrefabs.Find(w => w.name == name));
+            wave.transform.position = position;
+            return wave;
+        }
+
+        /// <summary>A bonus dropped on the player, picked on the next frame.</summary>
+        public static void PickBonus()
+        {
+            var bonus = UnityEngine.Object.Instantiate(Find<EnemyWaveGenerator>().BonusPrefab);
+            bonus.transform.position = Find<PlayerScript>().transform.position;
+            Frames(1);
+        }
+
+        public static Vector3 ViewCorner(float x, float y)
+        {
+            return Camera.main.ViewportToWorldPoint(new Vector3(x, y, 0));
         }
 
         public static void Frames(int count, params string[] held)
