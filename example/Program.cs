@@ -56,7 +56,7 @@ namespace Shmupfest.Example
             return script;
         }
 
-        static readonly string[] shown = { "score", "level up", "warning boss", "Bonus", "bonus", "Warp ship", "game over" };
+        static readonly string[] shown = { "score", "level up", "warning boss", "Bonus", "bonus", "Warpzone", "game over" };
         static readonly HashSet<GameObject> seen = new HashSet<GameObject>();
 
         /// <summary>The effects and objects of note made this frame, with their text.</summary>
