@@ -142,11 +142,11 @@ namespace Shmupfest.Example
             Add<LogicalScrollingScript>(player, s => s.direction = new Vector2(1, 0));
             Add<Animator>(player);
             Add<PlayerScript>(player, p => p.pauseObject = pause);
-            foreach (var (name, angle, min, rate) in new[] { ("Cannon", 0f, 1, 0.25f), ("Upper cannon", 10f, 3, 0.4f), ("Lower cannon", -10f, 3, 0.4f) })
+            foreach (var (name, angle, min, max, rate) in new[] { ("Cannon", 0f, 1, 2, 0.25f), ("Rapid cannon", 0f, 3, 6, 0.15f), ("Upper cannon", 10f, 3, 6, 0.4f), ("Lower cannon", -10f, 3, 6, 0.4f) })
             {
                 var weapon = Make(name, player);
                 weapon.transform.Rotate(0, 0, angle);
-                Add<WeaponScript>(weapon, w => { w.shotPrefab = shot.transform; w.shootingRate = rate; w.minPowerLevel = min; w.maxPowerLevel = 6; });
+                Add<WeaponScript>(weapon, w => { w.shotPrefab = shot.transform; w.shootingRate = rate; w.minPowerLevel = min; w.maxPowerLevel = max; });
             }
 
             var gui = Make("GUI");

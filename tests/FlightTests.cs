@@ -42,8 +42,8 @@ namespace Shmupfest.Tests
             Play.PickBonus();
             Play.PickBonus();
             Play.Frames(60, "Fire2");
-            // From power 3 the two side cannons fire too, every 0.4 s.
-            Assert.Equal(4 + 4 + 2 * 3, Object.FindObjectsOfType<ShotScript>().Length);
+            // From power 3 the rapid cannon takes over, every 0.15 s, and the two side cannons fire every 0.4 s.
+            Assert.Equal(4 + 6 + 2 * 3, Object.FindObjectsOfType<ShotScript>().Length);
         }
 
         [Fact]
