@@ -66,7 +66,7 @@ namespace Shmupfest.Tests
         }
 
         [Fact]
-        public void OnlineHighscores_WithoutTheServerAScoreStaysUnsynced_AndIsSentWithTheNextOnes()
+        public async System.Threading.Tasks.Task OnlineHighscores_WithoutTheServerAScoreStaysUnsynced_AndIsSentWithTheNextOnes()
         {
             Play.Reset();
             Highscores.AddScore(new ScoreLine("LATE", 100));
@@ -79,7 +79,7 @@ namespace Shmupfest.Tests
                 Highscores.SendLocalScores();
                 Play.Frames(2);
                 Assert.True(Highscores.Scores[0].Synced);
-                var list = new HttpClient().GetStringAsync("http://127.0.0.1:" + Play.ServerPort + "/highscores/get").Result;
+                var list = await new HttpClient().GetStringAsync("http://127.0.0.1:" + Play.ServerPort + "/highscores/get");
                 Assert.Contains("\"LATE\"", list);
             }
         }
