@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Fenrirex.Shmupfest
@@ -12,7 +14,7 @@ namespace Fenrirex.Shmupfest
             KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.LeftArrow, KeyCode.RightArrow,
             KeyCode.B, KeyCode.A
         };
-        int index;
+        readonly Queue<KeyCode> lastKeys = new Queue<KeyCode>();
 
         void Update()
         {
@@ -20,19 +22,16 @@ namespace Fenrirex.Shmupfest
             {
                 return;
             }
-            // A wrong key starts over, counting itself when it is the code's first key.
-            if (Input.GetKeyDown(code[index]))
+            // The last keys pressed, as many as the code has; a key outside the code counts as None.
+            lastKeys.Enqueue(code.FirstOrDefault(key => Input.GetKeyDown(key)));
+            if (lastKeys.Count > code.Length)
             {
-                index++;
-            }
-            else
-            {
-                index = Input.GetKeyDown(code[0]) ? 1 : 0;
+                lastKeys.Dequeue();
             }
 
-            if (index == code.Length)
+            if (lastKeys.SequenceEqual(code))
             {
-                index = 0;
+                lastKeys.Clear();
                 FindObjectOfType<EnemyWaveGenerator>().KonamiCode();
             }
         }
