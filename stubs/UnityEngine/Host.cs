@@ -85,9 +85,15 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        /// <summary>The scene's objects that are alive and active, in creation order.</summary>
+        internal static List<GameObject> Active()
+        {
+            return objects.Where(g => !g.destroyed && g.activeInHierarchy).ToList();
+        }
+
         static List<MonoBehaviour> Behaviours()
         {
-            return objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            return Active().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
         }
 
         static bool Alive(MonoBehaviour b)
@@ -146,7 +152,7 @@ namespace UnityEngine
         /// <summary>Moves each body by its velocity, then sends the enter messages of new overlaps.</summary>
         static void Physics()
         {
-            var active = objects.Where(g => !g.destroyed && g.activeInHierarchy).ToList();
+            var active = Active();
             foreach (var body in active.SelectMany(g => g.components.OfType<Rigidbody2D>()))
                 body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
 

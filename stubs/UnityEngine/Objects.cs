@@ -95,7 +95,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Host.objects.Where(g => !g.destroyed && g.activeInHierarchy)
+            return Host.Active()
                 .SelectMany(g => g.components.Where(c => !c.destroyed).OfType<T>()).ToArray();
         }
     }
