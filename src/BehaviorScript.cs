@@ -82,6 +82,7 @@ namespace Fenrirex.Shmupfest
 			// On the first pass a follower heads first to the leader's current position.
 			// followPointsCount counts the leading points that have no PatternPoint of this
 			// behavior.
+			followPointsCount = 0;
 			if(loopCount == 0 && guyImFollowing != null)
 			{
 				worldPoints.Add(guyImFollowing.transform.position);

@@ -201,9 +201,9 @@ namespace Fenrirex.Shmupfest {
       var cornerTopRightWorld = Camera.main.ViewportToWorldPoint(Vector3.one);
 
       spritesCenterX = spritesCenterX / (float)sprites.Length;
-      // Screen y counts up from the bottom, while GUI y counts down from the top. This measures
-      // from the view's top edge instead.
-      spritesTopY = cornerTopRightWorld.y - spritesTopY;
+      // Screen y counts up from the bottom, while GUI y counts down from the top, so the point is
+      // mirrored across the view's middle before the conversion.
+      spritesTopY = cornerTopRightWorld.y + Camera.main.ViewportToWorldPoint(Vector3.zero).y - spritesTopY;
 
       // center on enemy
       Vector2 pos = Camera.main.WorldToScreenPoint(new Vector3(spritesCenterX, spritesTopY, 0));

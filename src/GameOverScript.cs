@@ -107,7 +107,7 @@ namespace Fenrirex.Shmupfest {
           nameEntered = true;
         } else {
           var axis = Input.GetAxis("Vertical");
-          var pressedFire = Input.GetButtonDown("Fire1") || Input.GetButtonDown("Fire2") || Input.touchCount > 0;
+          var pressedFire = Input.GetButtonDown("Fire1") || Input.GetButtonDown("Fire2") || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began);
 
           // Up steps back through the list and down steps forward, both wrapping. After a step the
           // axis is ignored for 0.2 seconds, or until it returns near zero.

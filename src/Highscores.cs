@@ -126,7 +126,8 @@ namespace Fenrirex.Shmupfest
         {
             Debug.Log("HIGHSCOREs - CLEAR LOCAL");
 
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.DeleteKey(saveKey);
+            PlayerPrefs.DeleteKey("LastScore");
             cachedLines = null;
         }
 

@@ -62,8 +62,8 @@ namespace Fenrirex.Shmupfest
 
                 currentMusic = -1;
 
-                // Reuses any AudioSource in the scene, which may belong to another object.
-                source = FindObjectOfType<AudioSource>();
+                // Reuses the AudioSource of this object, which survives scene loads with it.
+                source = GetComponent<AudioSource>();
                 if (source != null)
                 {
                     Debug.Log("STOP");
@@ -177,6 +177,7 @@ namespace Fenrirex.Shmupfest
         public void Resume()
         {
             isPaused = false;
+            previousRealTime = Time.realtimeSinceStartup;
             if (source.clip != null)
             {
                 source.Play();

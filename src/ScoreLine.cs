@@ -56,6 +56,8 @@ namespace Fenrirex.Shmupfest
             {
                 if (this.Date > scoreLine.Date)
                     return 1;
+                else if (this.Date < scoreLine.Date)
+                    return -1;
                 else
                     return 0;
             }

@@ -191,6 +191,10 @@ namespace Fenrirex.Shmupfest
                 return new Rect();
             }
             var enemyTransforms = (from e in enemies where e != null select e.transform.position).ToList();
+            if (enemyTransforms.Count == 0)
+            {
+                return new Rect();
+            }
             return GetBounds(enemyTransforms, 2);
         }
 

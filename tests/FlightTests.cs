@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Fenrirex.Shmupfest;
 using UnityEngine;
@@ -142,7 +143,7 @@ namespace Shmupfest.Tests
         }
 
         [Fact]
-        public void Enemies_AFollowerFirstHeadsForItsLeader_ThenFliesTheLeadersPath()
+        public void Enemies_AFollowerFirstHeadsForItsLeader_ThenFliesTheLeadersPath_OnEveryPass()
         {
             Play.Game(waves: false);
             Play.Frames(1);
@@ -155,6 +156,33 @@ namespace Shmupfest.Tests
             Assert.Equal(0, follower.transform.position.y, 2);
             Play.Frames(40);
             Assert.True(follower.transform.position.y > 0.5f);
+
+            // On a looping pattern the follower pauses where its leader paused, on each pass.
+            Play.Game(waves: false);
+            Play.Frames(1);
+            var prefabs = Play.Find<EnemyWaveGenerator>().wavesPrefabs;
+            foreach (var element in prefabs.Find(w => w.name == "Small snake").elements)
+                element.behavior = prefabs.Find(w => w.name == "Medium loop").elements[0].behavior;
+            wave = Play.Wave("Small snake", new Vector2(Play.ViewCorner(0.8f, 0).x, 0));
+            var snake = wave.GetComponentsInChildren<EnemyScript>().Take(2).ToArray();
+            var stops = new[] { new List<Vector2>(), new List<Vector2>() };
+            var still = new int[2];
+            var last = new Vector2[2];
+            for (int frame = 0; frame < 900; frame++)
+            {
+                Play.Frames(1);
+                for (int i = 0; i < 2; i++)
+                {
+                    if (snake[i] == null) continue;
+                    Vector2 seen = snake[i].transform.position - Camera.main.transform.position;
+                    still[i] = Vector2.Distance(seen, last[i]) < 0.001f ? still[i] + 1 : 0;
+                    last[i] = seen;
+                    if (still[i] == 20) stops[i].Add(seen);
+                }
+            }
+            Assert.Equal(2, stops[0].Count);
+            Assert.Equal(2, stops[1].Count);
+            Assert.All(stops[1].Zip(stops[0]), pair => Assert.True(Vector2.Distance(pair.First, pair.Second) < 0.25f));
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace Shmupfest.Tests
             Assert.True(Highscores.Scores[0].Synced);
             Assert.False(line.Equals(new ScoreLine("SAME", 100) { Date = line.Date.AddSeconds(1) }));
             Assert.Equal(-1, line.CompareTo(new ScoreLine("MORE", 101)));
+            Assert.Equal(-1, line.CompareTo(new ScoreLine("SAME", 100) { Date = line.Date.AddDays(1) }));
         }
 
         [Fact]

@@ -49,9 +49,10 @@ namespace Shmupfest.Tests
             Play.Frames(10);
             var player = Play.Find<PlayerScript>();
             var music = Play.Find<Musics>().GetComponent<AudioSource>();
+            var song = music.clip.name;
             Press("Pause");
             var camera = Camera.main.transform.position;
-            Play.Frames(30);
+            Play.Frames(360);
 
             Assert.Equal(0, Time.timeScale);
             Assert.True(player.pauseObject.activeSelf);
@@ -61,6 +62,9 @@ namespace Shmupfest.Tests
             Assert.Equal(1, Time.timeScale);
             Assert.False(player.pauseObject.activeSelf);
             Assert.True(music.isPlaying);
+            // The 10 s song goes on after the 6 s pause for the rest of its time.
+            Play.Frames(300);
+            Assert.Equal(song, music.clip.name);
         }
 
         [Fact]
@@ -90,7 +94,9 @@ namespace Shmupfest.Tests
             Play.Game(waves: false);
             Play.Frames(1);
             KillThePlayer().timeOutInSeconds = 1;
-            Press("Vertical=-1", "Fire1");
+            Press("Vertical=-1");
+            // A touch held over several frames confirms one slot.
+            Play.Frames(10, "touch=500,400");
             Play.Frames(70);
             Assert.True(Play.Logged("Input name: B   "));
         }
@@ -98,7 +104,10 @@ namespace Shmupfest.Tests
         [Fact]
         public void Music_PlaysSongsWithTheirTitle_FadesInAndOut_NextAndPreviousWrap_OnePlayerAcrossScenes()
         {
-            Play.Game(waves: false);
+            // Another object's AudioSource, removed with its scene, is not the player's.
+            Play.Reset();
+            new GameObject("Speaker").AddComponent<AudioSource>();
+            Scenes.BuildGame(null);
             Play.Frames(1);
             var musics = Play.Find<Musics>();
             var source = musics.GetComponent<AudioSource>();
@@ -124,6 +133,7 @@ namespace Shmupfest.Tests
             Assert.Equal(musics, Play.Find<Musics>());
             Assert.Single(Object.FindObjectsOfType<Musics>());
             Assert.NotNull(Play.Find<GUIText>());
+            Assert.True(musics.GetComponent<AudioSource>().isPlaying);
         }
 
         [Fact]

@@ -120,9 +120,12 @@ namespace UnityEngine
         Joystick3Button6, Joystick3Button10, Joystick4Button6, Joystick4Button10
     }
 
+    public enum TouchPhase { Began, Stationary }
+
     public struct Touch
     {
         public Vector2 position;
+        public TouchPhase phase;
     }
 
     /// <summary>Set by the host each frame: a button or key is held while named, down on its first frame.</summary>
@@ -137,6 +140,7 @@ namespace UnityEngine
         {
             held = new HashSet<string>();
             axes.Clear();
+            var touchedBefore = touches.Count;
             touches.Clear();
             foreach (var item in items)
             {
@@ -145,7 +149,8 @@ namespace UnityEngine
                 else if (parts[0] == "touch")
                 {
                     var xy = parts[1].Split(',');
-                    touches.Add(new Touch { position = new Vector2(float.Parse(xy[0]), float.Parse(xy[1])) });
+                    touches.Add(new Touch { position = new Vector2(float.Parse(xy[0]), float.Parse(xy[1])),
+                        phase = touches.Count < touchedBefore ? TouchPhase.Stationary : TouchPhase.Began });
                 }
                 else axes[parts[0]] = float.Parse(parts[1]);
             }
@@ -260,7 +265,7 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void Save() { File.WriteAllText(Path, JsonSerializer.Serialize(Values)); }
     }
 
