@@ -133,7 +133,7 @@ namespace Shmupfest.Tests
             Assert.Equal(musics, Play.Find<Musics>());
             Assert.Single(Object.FindObjectsOfType<Musics>());
             Assert.NotNull(Play.Find<GUIText>());
-            Assert.True(musics.GetComponent<AudioSource>().isPlaying);
+            Assert.True(source.isPlaying);
         }
 
         [Fact]
